@@ -278,8 +278,9 @@ namespace Nop.Plugin.Feed.XMLFeeder.Controllers
             }
 
 
-            model.SaveResult = resourceforTask;
-            return Configure();
+            var result = (ViewResult)Configure();
+            ((FeedXMLFeederModel)result.Model).SaveResult = resourceforTask;
+            return result;
         }
 
         [Area(AreaNames.Admin)]
