@@ -108,7 +108,6 @@ namespace Nop.Core.Domain.Customers
 {
     public class Customer : BaseEntity
     {
-        public string Email { get; set; }
     }
 }
 
@@ -117,7 +116,6 @@ namespace Nop.Core.Domain.Directory
     public class Currency : BaseEntity
     {
         public string Name { get; set; }
-        public string CurrencyCode { get; set; }
         public bool Published { get; set; } = true;
     }
 
@@ -131,7 +129,6 @@ namespace Nop.Core.Domain.Localization
 {
     public class Language : BaseEntity
     {
-        public string Name { get; set; }
         public string LanguageCulture { get; set; }
     }
 }
@@ -140,11 +137,8 @@ namespace Nop.Core.Domain.Logging
 {
     public enum LogLevel
     {
-        Debug = 10,
         Information = 20,
-        Warning = 30,
-        Error = 40,
-        Fatal = 50
+        Error = 40
     }
 
     public class Log : BaseEntity
@@ -152,7 +146,6 @@ namespace Nop.Core.Domain.Logging
         public LogLevel LogLevel { get; set; }
         public string ShortMessage { get; set; }
         public string FullMessage { get; set; }
-        public DateTime CreatedOnUtc { get; set; }
     }
 }
 

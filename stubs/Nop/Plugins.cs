@@ -106,8 +106,6 @@ namespace Nop.Services.Cms
         Task<IList<string>> GetWidgetZonesAsync();
 
         string GetWidgetViewComponentName(string widgetZone);
-
-        bool HideInWidgetList { get; }
     }
 }
 
@@ -115,15 +113,15 @@ namespace Nop.Data.Migrations
 {
     public enum MigrationProcessType
     {
-        NoMatter,
-        Installation,
-        Update
+        NoMatter
     }
 
     /// <summary>A migration whose version is the ticks of its date, "yyyy/MM/dd HH:mm:ss:fffffff"</summary>
-    public class NopMigrationAttribute(string dateTime, string description, MigrationProcessType targetMigrationProcess = MigrationProcessType.NoMatter)
-        : FluentMigrator.MigrationAttribute(DateTime.ParseExact(dateTime, "yyyy/MM/dd HH:mm:ss:fffffff", System.Globalization.CultureInfo.InvariantCulture).Ticks, description)
+    public class NopMigrationAttribute : FluentMigrator.MigrationAttribute
     {
-        public MigrationProcessType TargetMigrationProcess { get; } = targetMigrationProcess;
+        public NopMigrationAttribute(string dateTime, string description, MigrationProcessType targetMigrationProcess)
+            : base(DateTime.ParseExact(dateTime, "yyyy/MM/dd HH:mm:ss:fffffff", System.Globalization.CultureInfo.InvariantCulture).Ticks, description)
+        {
+        }
     }
 }

@@ -148,7 +148,7 @@ namespace Nop.Services.Logging
 
         public Task<Log> InsertLogAsync(LogLevel logLevel, string shortMessage, string fullMessage = "", Customer customer = null)
         {
-            var log = new Log { LogLevel = logLevel, ShortMessage = shortMessage, FullMessage = fullMessage, CreatedOnUtc = DateTime.UtcNow };
+            var log = new Log { LogLevel = logLevel, ShortMessage = shortMessage, FullMessage = fullMessage };
             lock (Logs)
                 Logs.Add(log);
             Console.WriteLine($"{logLevel}: {shortMessage}");

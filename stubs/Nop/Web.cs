@@ -41,9 +41,11 @@ namespace Nop.Web.Framework.Mvc.Filters
 {
     /// <summary>Sign-in is not rebuilt: every request is let in</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
-    public class AuthorizeAdminAttribute(bool ignore = false) : Attribute
+    public class AuthorizeAdminAttribute : Attribute
     {
-        public bool IgnoreFilter { get; } = ignore;
+        public AuthorizeAdminAttribute(bool ignore = false)
+        {
+        }
     }
 }
 
