@@ -17,7 +17,7 @@ public class FeederHost : WebApplicationFactory<Program>
 {
     public string WebRoot { get; } = Directory.CreateTempSubdirectory("xmlfeeder").FullName;
 
-    public HttpClient Client => _client ??= CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = true });
+    public HttpClient Client => _client ??= CreateClient();
     private HttpClient _client;
 
     public CatalogData Catalog => Services.GetRequiredService<CatalogData>();
