@@ -127,9 +127,11 @@ namespace Nop.Services.Catalog
 
         private static int Id(string value) => int.TryParse(value?.Trim(), out var id) ? id : 0;
 
+        private static int MappingId(XElement mapping) => Id((string)mapping.Attribute("ID"));
+
         public Task<IList<ProductAttributeMapping>> ParseProductAttributeMappingsAsync(string attributesXml)
         {
-            var ids = MappingElements(attributesXml).Select(e => Id((string)e.Attribute("ID")));
+            var ids = MappingElements(attributesXml).Select(MappingId);
             return Task.FromResult<IList<ProductAttributeMapping>>(ids
                 .Select(id => catalog.ProductAttributeMappings.FirstOrDefault(m => m.Id == id))
                 .Where(m => m != null).ToList());
@@ -138,8 +140,8 @@ namespace Nop.Services.Catalog
         public Task<IList<ProductAttributeValue>> ParseProductAttributeValuesAsync(string attributesXml, int productAttributeMappingId = 0)
         {
             var values = MappingElements(attributesXml)
-                .Where(e => productAttributeMappingId == 0 || Id((string)e.Attribute("ID")) == productAttributeMappingId)
-                .SelectMany(e => e.Elements("ProductAttributeValue").Select(v => (Mapping: Id((string)e.Attribute("ID")), Value: Id((string)v.Element("Value")))));
+                .Where(e => productAttributeMappingId == 0 || MappingId(e) == productAttributeMappingId)
+                .SelectMany(e => e.Elements("ProductAttributeValue").Select(v => (Mapping: MappingId(e), Value: Id((string)v.Element("Value")))));
             return Task.FromResult<IList<ProductAttributeValue>>(values
                 .Select(v => catalog.ProductAttributeValues.FirstOrDefault(pav => pav.Id == v.Value && pav.ProductAttributeMappingId == v.Mapping))
                 .Where(v => v != null).ToList());

@@ -47,8 +47,9 @@ namespace Nop.Services.Plugins
         public bool Installed { get; set; }
 
         /// <summary>The class implementing IPlugin in the plugin's assembly</summary>
-        public Type PluginType => Assembly.Load(Path.GetFileNameWithoutExtension(FileName)).GetTypes()
+        public Type PluginType => _pluginType ??= Assembly.Load(Path.GetFileNameWithoutExtension(FileName)).GetTypes()
             .First(t => typeof(IPlugin).IsAssignableFrom(t) && !t.IsAbstract);
+        private Type _pluginType;
 
         public TPlugin Instance<TPlugin>() where TPlugin : class, IPlugin
         {
