@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Linq;
 using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Media;
@@ -86,6 +87,7 @@ public class FeedTests
     {
         using var host = new FeederHost();
         await host.InstallAsync();
+        host.Catalog.Stores[1].CompanyName = "2nd Outlet";
         await host.PostAsync("/Admin/FeedXMLFeeder/Configure", new Dictionary<string, string>
         {
             ["save"] = "", ["ImageSize"] = "350", ["AvailableStockName"] = "In stock", ["AvailableNameOnNoStock"] = "Out of stock",
@@ -106,8 +108,9 @@ public class FeedTests
         }
 
         Assert.NotNull(feeds);
-        Assert.Equal(["Demo_Shop", "Demo_Outlet"], feeds.Select(f => f.Root.Name.LocalName));
-        Assert.NotNull(feeds[0].Root.Element("created_at"));
+        // a company name that is no XML name is encoded
+        Assert.Equal(["Demo_Shop", "_x0032_nd_Outlet"], feeds.Select(f => f.Root.Name.LocalName));
+        Assert.Equal(DateTime.Now, DateTime.ParseExact((string)feeds[0].Root.Element("created_at"), "yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture), TimeSpan.FromMinutes(1));
         // the grouped kit gives its body (its lens is out of stock), the call-for-price light is left out
         Assert.Equal(["1", "3", "5"], Ids(feeds[0].Root.Element("Products").Elements("Product")));
         var page = await host.Client.GetStringAsync("/Admin/FeedXMLFeeder/Configure");
@@ -155,7 +158,8 @@ public class FeedTests
     {
         using var host = await HostWithEmptyCatalogAsync();
         var catalog = host.Catalog;
-        AddProduct(catalog, 1);
+        // stocked by its combinations alone
+        AddProduct(catalog, 1, stock: 0);
         AddColoursAndSizes(catalog);
         catalog.ProductAttributeCombinations.AddRange([
             new ProductAttributeCombination { ProductId = 1, AttributesXml = AttributesXml((1, 1), (2, 3)), StockQuantity = 4 },
@@ -170,6 +174,7 @@ public class FeedTests
         Assert.Equal(["1-1", "1-2"], Ids(products));
         var red = Product(products, "1-1");
         Assert.Equal(("Product 1 Red", "Red", "42,43", "4"), ((string)red.Element("name"), (string)red.Element("Color"), (string)red.Element("Sizes"), (string)red.Element("stock")));
+        Assert.Equal(("Y", "In stock"), ((string)red.Element("instock"), (string)red.Element("availability")));
         Assert.EndsWith("/0000001_350.jpeg", (string)red.Element("image"));
         var blue = Product(products, "1-2");
         Assert.Equal(("43", "6"), ((string)blue.Element("Sizes"), (string)blue.Element("stock")));
@@ -194,6 +199,10 @@ public class FeedTests
         // no costs anywhere: no shipping cost, but where the product has its own charge or free shipping
         var noCosts = await FeedAsync(host, s => (s.ShippingCost, s.FreeShippingCost) = (0, 0));
         Assert.Equal([null, "7", null, "0.0"], noCosts.Select(p => (string)p.Element("shipping_cost")));
+        // in the chosen currency, US Dollar at 1.10
+        var dollars = await FeedAsync(host, s => (s.ShippingCost, s.FreeShippingCost, s.CurrencyId) = (3.5m, 100, 2));
+        Assert.Equal([19.2m, 22m, 165m, 22m], dollars.Select(p => (decimal)p.Element("price")));
+        Assert.Equal([3.85m, 7.7m, 0m, 0m], dollars.Select(p => (decimal)p.Element("shipping_cost")));
     }
 
     [Fact]
@@ -205,12 +214,13 @@ public class FeedTests
         AddProduct(catalog, 1).DeliveryDateId = 7;
         AddProduct(catalog, 2);
         AddProduct(catalog, 3, stock: 0);
+        AddProduct(catalog, 4).DeliveryDateId = 8; // a delivery date since deleted
         void Labels(XMLFeederSettings s) => (s.AvailableStockName, s.AvailableNameOnNoStock) = ("Now", "Later");
 
-        Assert.Equal(["1", "2"], Ids(await FeedAsync(host, Labels)));
+        Assert.Equal(["1", "2", "4"], Ids(await FeedAsync(host, Labels)));
         var products = await FeedAsync(host, s => { Labels(s); s.ShowNotAvailable = true; });
-        Assert.Equal(["4-10 days", "Now", "Later"], products.Select(p => (string)p.Element("availability")));
-        Assert.Equal(["Y", "Y", "N"], products.Select(p => (string)p.Element("instock")));
+        Assert.Equal(["4-10 days", "Now", "Later", "Now"], products.Select(p => (string)p.Element("availability")));
+        Assert.Equal(["Y", "Y", "N", "Y"], products.Select(p => (string)p.Element("instock")));
     }
 
     [Fact]
@@ -272,5 +282,36 @@ public class FeedTests
         Assert.False(await attributes.GetAttributeAsync<bool>(feeder, "XmlFeeder_Is_Runnging"));
         Assert.Equal(1, await attributes.GetAttributeAsync<int>(feeder, "XmlFeeder_Runnging_Count"));
         Assert.Equal(DateTime.Now, await attributes.GetAttributeAsync<DateTime>(feeder, "XmlFeeder_Runnging_Date"), TimeSpan.FromMinutes(1));
+    }
+
+    [Fact]
+    public async Task Static_file_stays_as_it_was_when_a_run_is_skipped_or_fails_and_the_failure_reaches_the_caller()
+    {
+        using var host = await HostWithEmptyCatalogAsync();
+        AddProduct(host.Catalog, 1).FullDescription = "Mesh\vSole"; // a character XML cannot hold
+        await FeedAsync(host);
+        var descriptor = await host.Get<IPluginService>().GetPluginDescriptorBySystemNameAsync<IPlugin>("PromotionFeed.XMLFeeder");
+        var plugin = (XMLFeederService)descriptor.Instance<IPlugin>();
+        var store = host.Catalog.Stores[0];
+        var file = Path.Combine(host.WebRoot, "files", "exportimport", "1-XMLFeeder-products.xml");
+        await File.WriteAllTextAsync(file, "previous feed");
+        var attributes = host.Get<IGenericAttributeService>();
+        var feeder = new Nop.Plugin.Feed.XMLFeeder.XMLFeeder { Id = 1 };
+
+        await attributes.SaveAttributeAsync(feeder, "XmlFeeder_Is_Runnging", true);
+        await plugin.GenerateStaticFile(store);
+        Assert.Equal("previous feed", await File.ReadAllTextAsync(file));
+
+        await attributes.SaveAttributeAsync(feeder, "XmlFeeder_Is_Runnging", false);
+        var settings = host.Settings;
+        settings.ExportFullDescription = true;
+        await host.Get<ISettingService>().SaveSettingAsync(settings);
+        plugin = (XMLFeederService)descriptor.Instance<IPlugin>();
+        await Assert.ThrowsAsync<ArgumentException>(() => plugin.GenerateStaticFile(store));
+        // no customer to price shipping for: the run fails before writing
+        host.Catalog.Customers.Clear();
+        await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => plugin.GenerateStaticFile(store));
+        Assert.Equal("previous feed", await File.ReadAllTextAsync(file));
+        Assert.False(await attributes.GetAttributeAsync<bool>(feeder, "XmlFeeder_Is_Runnging"));
     }
 }

@@ -246,7 +246,7 @@ namespace Nop.Plugin.Feed.XMLFeeder.Controllers
             {
                 task.Enabled = model.TaskEnabled;
                 task.Seconds = model.GenerateStaticFileEachMinutes * 60;
-                _scheduleTaskService.UpdateTaskAsync(task);
+                _scheduleTaskService.UpdateTaskAsync(task).Wait();
                 resourceforTask = _localizationService.GetResourceAsync("Plugins.Feed.XMLFeeder.TaskRestart").Result;
             }
             _XMLFeederSettings.CurrencyId = model.CurrencyId;
@@ -271,7 +271,7 @@ namespace Nop.Plugin.Feed.XMLFeeder.Controllers
             _XMLFeederSettings.GetPicturesByAltitudeName = model.GetPicturesByAltitudeName;
             _XMLFeederSettings.GetLastMonths = model.GetLastMonths;
         
-            _settingService.SaveSettingAsync(_XMLFeederSettings);
+            _settingService.SaveSettingAsync(_XMLFeederSettings).Wait();
             foreach (var c in _currencyService.GetAllCurrenciesAsync(false,0).Result)
             {
                 model.AvailableCurrencies.Add(new SelectListItem { Text = c.Name, Value = c.Id.ToString() });
@@ -330,7 +330,7 @@ namespace Nop.Plugin.Feed.XMLFeeder.Controllers
 
 
                 foreach (var s in stores)
-                xlmFeeder.GenerateStaticFile(s);
+                xlmFeeder.GenerateStaticFile(s).GetAwaiter().GetResult();
 
 
 

@@ -173,6 +173,8 @@ namespace Nop.Services.Directory
         Task<Currency> GetCurrencyByIdAsync(int currencyId);
 
         Task<IList<Currency>> GetAllCurrenciesAsync(bool showHidden = false, int storeId = 0);
+
+        Task<decimal> ConvertFromPrimaryStoreCurrencyAsync(decimal amount, Currency targetCurrency);
     }
 
     public class CurrencyService(CatalogData catalog) : ICurrencyService
@@ -182,6 +184,9 @@ namespace Nop.Services.Directory
 
         public Task<IList<Currency>> GetAllCurrenciesAsync(bool showHidden = false, int storeId = 0) =>
             Task.FromResult<IList<Currency>>(catalog.Currencies.Where(c => showHidden || c.Published).ToList());
+
+        public Task<decimal> ConvertFromPrimaryStoreCurrencyAsync(decimal amount, Currency targetCurrency) =>
+            Task.FromResult(amount * targetCurrency.Rate);
     }
 }
 

@@ -117,6 +117,9 @@ namespace Nop.Core.Domain.Directory
     {
         public string Name { get; set; }
         public bool Published { get; set; } = true;
+
+        /// <summary>Exchange rate against the primary store currency</summary>
+        public decimal Rate { get; set; } = 1;
     }
 
     public class CurrencySettings : Nop.Core.Configuration.ISettings

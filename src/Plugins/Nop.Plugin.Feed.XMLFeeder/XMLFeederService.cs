@@ -241,10 +241,10 @@ namespace Nop.Plugin.Feed.XMLFeeder
             if (tierprices.Count > 0)
             {
                 if (tierprices[0].Price > decimal.Zero)
-                    return Math.Round(tierprices[0].Price, 2).ToString().Replace(",", ".");                
+                    (finalPriceBase, priceBaseWithoutDiscounts) = await _taxService.GetProductPriceAsync(product, tierprices[0].Price);
             }
 
-            decimal _price = Math.Round(finalPriceBase, 2);
+            decimal _price = Math.Round(await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(finalPriceBase, await GetUsedCurrency()), 2);
             return _price.ToString().Replace(",", ".");
         }
 
@@ -263,7 +263,6 @@ namespace Nop.Plugin.Feed.XMLFeeder
                 MakeLog("XMLFeeder is allready running");
                 return;
             }
-            _genericAttributeService.SaveAttributeAsync<bool>(_xmlFeeder, ALREADY_PROCESSED_ATTRIBUTE_NAME, true).Wait();
             _xmlFeeder.IsStarting = DateTime.Now;
             var defaultImageUrl = _pictureService.GetDefaultPictureUrlAsync(_XMLFeederSettings.ProductPictureSize);
      
@@ -280,13 +279,14 @@ namespace Nop.Plugin.Feed.XMLFeeder
 
             try
             {
+                _genericAttributeService.SaveAttributeAsync<bool>(_xmlFeeder, ALREADY_PROCESSED_ATTRIBUTE_NAME, true).Wait();
                 using (var writer = XmlWriter.Create(stream, settings))
                 {
 
                     writer.WriteStartDocument();
-                    string storename = store.CompanyName?.Replace(" ", "_");
+                    string storename = XmlConvert.EncodeLocalName(store.CompanyName?.Replace(" ", "_"));
                     writer.WriteStartElement(String.IsNullOrEmpty(storename) ? "The_Store" : storename);
-                    writer.WriteElementString("created_at", DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"));
+                    writer.WriteElementString("created_at", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
                     writer.WriteStartElement("Products");
                     int returnedItems = 0;
                     if (_LicenceType == LicType.Demo)
@@ -498,6 +498,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                                 if (_XMLFeederSettings.FreeShippingCost == decimal.Zero && _XMLFeederSettings.ShippingCost != Decimal.Zero && product.AdditionalShippingCharge == decimal.Zero) ShippingCosts = _XMLFeederSettings.ShippingCost; // No Free Shipping.
                                                                                                                                                                                                                                          //if product has IsFreeShipping or isDownloadable
                                 if (product.IsFreeShipping || product.IsDownload) ShippingCosts = 0;
+                                ShippingCosts = await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(ShippingCosts, await GetUsedCurrency());
 
                                 string description = product.ShortDescription;
 
@@ -521,7 +522,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
 
                                 if (availabilityInDaysId != 0)  //if we have a value 
                                 {
-                                    availabilityInDays = _shippingService.GetDeliveryDateByIdAsync(availabilityInDaysId).Result.Name;
+                                    availabilityInDays = _shippingService.GetDeliveryDateByIdAsync(availabilityInDaysId).Result?.Name ?? availabilityInDays;
                                 }
 
 
@@ -677,9 +678,9 @@ namespace Nop.Plugin.Feed.XMLFeeder
                                         if (!String.IsNullOrEmpty(productISBN)) writer.WriteElementString("GTIN", productISBN);                                       
                                         if (!String.IsNullOrEmpty(product.Sku)) writer.WriteElementString("SKU", product.Sku);
 
-                                        writer.WriteElementString("instock", availability);
+                                        writer.WriteElementString("instock", item.availability);
                                         writer.WriteElementString("stock", item.Stock.ToString());
-                                        writer.WriteElementString("availability", availability == "N" ? _XMLFeederSettings.AvailableNameOnNoStock : availabilityInDays);
+                                        writer.WriteElementString("availability", item.availability == "N" ? _XMLFeederSettings.AvailableNameOnNoStock : availabilityInDays);
 
                                         if (ShowShipping)
                                         {
@@ -813,6 +814,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                 MakeLog($"To Αρχείο XMLFeed δεν ολοκληρώθηκε με { prodCounter.ToString() } Προιόντα στο σύνολο ," +
                     $" Start : {_xmlFeeder.IsStarting} , End {DateTime.Now}" + " --  "+ex.Message);
                 _genericAttributeService.SaveAttributeAsync<bool>(_xmlFeeder, ALREADY_PROCESSED_ATTRIBUTE_NAME, false).Wait();
+                throw;
             }
         }
 
@@ -1024,15 +1026,17 @@ namespace Nop.Plugin.Feed.XMLFeeder
         /// </summary>
         /// <param name="store">Store</param>
         /// <returns>A task that represents the asynchronous operation</returns>
-        public virtual async void GenerateStaticFile(Store store)
+        public virtual async Task GenerateStaticFile(Store store)
         {
             if (store == null)
                 throw new ArgumentNullException(nameof(store));
 
             string filePath = Path.Combine(_hostingEnvironment.WebRootPath, "files", "exportimport", $"{store.Id}-{_XMLFeederSettings.StaticFileName}");
-            using (var fs = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+            using (var fs = new MemoryStream())
             {
                 await GenerateFeed(fs, store);
+                if (fs.Length > 0)
+                    File.WriteAllBytes(filePath, fs.ToArray());
             }
         }
 

@@ -39,7 +39,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
             var st = await storeService.GetAllStoresAsync();
             foreach (var store in st)
             {
-                plugin.GenerateStaticFile(store);
+                await plugin.GenerateStaticFile(store);
             }
 
 
