@@ -231,7 +231,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
             return _webHelper.GetStoreLocation() + "Admin/FeedXMLFeeder/Configure";
         }            
 
-        private async Task<string> GetPrice(Product product, decimal price)
+        private async Task<string> GetPrice(Product product, decimal price, Currency currency)
         {
 
             (decimal finalPriceBase, decimal priceBaseWithoutDiscounts) = await _taxService.GetProductPriceAsync(product, price);
@@ -244,7 +244,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                     (finalPriceBase, priceBaseWithoutDiscounts) = await _taxService.GetProductPriceAsync(product, tierprices[0].Price);
             }
 
-            decimal _price = Math.Round(await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(finalPriceBase, await GetUsedCurrency()), 2);
+            decimal _price = Math.Round(await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(finalPriceBase, currency), 2);
             return _price.ToString().Replace(",", ".");
         }
 
@@ -274,6 +274,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
            var SelectedSizeAttributeIds = XMLFeederHelper.Deserialize<List<int>>(_XMLFeederSettings.SelectedSizes.ToString());
            var SelectedColorAttributeIds = XMLFeederHelper.Deserialize<List<int>>(_XMLFeederSettings.SelectedColors.ToString());
            var SelectedCategoryIds = XMLFeederHelper.Deserialize<List<int>>(_XMLFeederSettings.SelectedCategories.ToString());
+            var usedCurrency = await GetUsedCurrency();
             var totalProductCount = 0;
             int prodCounter = 0;
 
@@ -498,7 +499,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                                 if (_XMLFeederSettings.FreeShippingCost == decimal.Zero && _XMLFeederSettings.ShippingCost != Decimal.Zero && product.AdditionalShippingCharge == decimal.Zero) ShippingCosts = _XMLFeederSettings.ShippingCost; // No Free Shipping.
                                                                                                                                                                                                                                          //if product has IsFreeShipping or isDownloadable
                                 if (product.IsFreeShipping || product.IsDownload) ShippingCosts = 0;
-                                ShippingCosts = await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(ShippingCosts, await GetUsedCurrency());
+                                ShippingCosts = await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(ShippingCosts, usedCurrency);
 
                                 string description = product.ShortDescription;
 
@@ -511,7 +512,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                                 string gtin = product.Gtin;
 
 
-                                string price = GetPrice(product,product.Price).Result;
+                                string price = GetPrice(product,product.Price,usedCurrency).Result;
 
                                 //availability flag Y or N
                                 string availability = product.StockQuantity > 0 ? "Y" : "N";
