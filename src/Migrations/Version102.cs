@@ -26,11 +26,11 @@ namespace Nop.Plugin.Feed.XMLFeeder.Migrations
             var allLanguages = _languageService.GetAllLanguagesAsync().Result;
 
             var elGr = -1;
-            foreach (var xx in allLanguages)
+            foreach (var language in allLanguages)
             {
-                if (xx.LanguageCulture == "el-GR")
+                if (language.LanguageCulture == "el-GR")
                 {
-                    elGr = xx.Id;
+                    elGr = language.Id;
                     break;
                 }
             }

@@ -53,7 +53,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
         private readonly ISettingService _settingService;
         private readonly XMLFeederSettings _XMLFeederSettings;
         private readonly CurrencySettings _currencySettings;
-        private readonly Nop.Services.Shipping.Date.IDateRangeService _shippingService;
+        private readonly Nop.Services.Shipping.Date.IDateRangeService _dateRangeService;
         private readonly Nop.Services.Catalog.IProductAttributeService _attributeService;
         private readonly Nop.Core.IWorkContext _workContext;
         private readonly Nop.Services.Tax.ITaxService _taxService;
@@ -110,7 +110,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
             _taxService = taxService;
             _customerService = customerService;
             _logger = logger;
-            _shippingService = EngineContext.Current.Resolve<IDateRangeService>();
+            _dateRangeService = EngineContext.Current.Resolve<IDateRangeService>();
             _attributeService = EngineContext.Current.Resolve<IProductAttributeService>();
             _workContext = EngineContext.Current.Resolve<IWorkContext>();
             _LicenceType = LicStatus.Check(_webHelper.GetStoreLocation(),ModuleName, _XMLFeederSettings.ActivationCode);
@@ -319,22 +319,22 @@ namespace Nop.Plugin.Feed.XMLFeeder
                         if (products.Count == 0)
                             isTheEnd = true;
 
-                        IList<Product> products1 = products;
+                        IList<Product> filteredProducts = products;
 
                         if (_XMLFeederSettings.GetLastMonths > 0)
                         {
                             var firstDay = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                             var dt = firstDay.AddMonths(_XMLFeederSettings.GetLastMonths * -1);
-                            products1 = products1.Where(c => c.CreatedOnUtc >= dt).ToList();
+                            filteredProducts = filteredProducts.Where(c => c.CreatedOnUtc >= dt).ToList();
                             if (_XMLFeederSettings.EnableLog)
-                                MakeLog("Βρήκαμε στην σελίδα .." + products1.Count.ToString() + " προιοντα για παραγωγη βάση ημερομηνίας");
+                                MakeLog("Βρήκαμε στην σελίδα .." + filteredProducts.Count.ToString() + " προιοντα για παραγωγη βάση ημερομηνίας");
                         }
 
                         if (_XMLFeederSettings.EnableLog)
                             MakeLog("XMLFeeder Σελίδα .." + (pageIndex).ToString());
 
 
-                        foreach (var _product in products1)
+                        foreach (var _product in filteredProducts)
                         {
                             List<Product> productsToProcess = new List<Product>();
 
@@ -523,7 +523,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
 
                                 if (availabilityInDaysId != 0)  //if we have a value 
                                 {
-                                    availabilityInDays = _shippingService.GetDeliveryDateByIdAsync(availabilityInDaysId).Result?.Name ?? availabilityInDays;
+                                    availabilityInDays = _dateRangeService.GetDeliveryDateByIdAsync(availabilityInDaysId).Result?.Name ?? availabilityInDays;
                                 }
 
 
@@ -1033,11 +1033,11 @@ namespace Nop.Plugin.Feed.XMLFeeder
                 throw new ArgumentNullException(nameof(store));
 
             string filePath = Path.Combine(_hostingEnvironment.WebRootPath, "files", "exportimport", $"{store.Id}-{_XMLFeederSettings.StaticFileName}");
-            using (var fs = new MemoryStream())
+            using (var stream = new MemoryStream())
             {
-                await GenerateFeed(fs, store);
-                if (fs.Length > 0)
-                    File.WriteAllBytes(filePath, fs.ToArray());
+                await GenerateFeed(stream, store);
+                if (stream.Length > 0)
+                    File.WriteAllBytes(filePath, stream.ToArray());
             }
         }
 

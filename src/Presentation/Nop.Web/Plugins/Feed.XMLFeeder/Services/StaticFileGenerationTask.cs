@@ -36,8 +36,8 @@ namespace Nop.Plugin.Feed.XMLFeeder
             if (plugin == null)
                 return;
 
-            var st = await storeService.GetAllStoresAsync();
-            foreach (var store in st)
+            var stores = await storeService.GetAllStoresAsync();
+            foreach (var store in stores)
             {
                 await plugin.GenerateStaticFile(store);
             }
