@@ -263,7 +263,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                 MakeLog("XMLFeeder is allready running");
                 return;
             }
-            _xmlFeeder.IsStarting = DateTime.Now;
+            _xmlFeeder.Started = DateTime.Now;
             var defaultImageUrl = _pictureService.GetDefaultPictureUrlAsync(_XMLFeederSettings.ProductPictureSize);
      
             int StockQty = 0;
@@ -804,7 +804,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                     writer.WriteEndElement(); //.Products
                     writer.WriteEndElement(); //.Store
                     writer.WriteEndDocument();
-                    MakeLog($"To Αρχείο XMLFeed ολοκληρώθηκε με { prodCounter.ToString() } Προιόντα στο σύνολο , Start : {_xmlFeeder.IsStarting} , End {DateTime.Now}");
+                    MakeLog($"To Αρχείο XMLFeed ολοκληρώθηκε με { prodCounter.ToString() } Προιόντα στο σύνολο , Start : {_xmlFeeder.Started} , End {DateTime.Now}");
                     _genericAttributeService.SaveAttributeAsync<int>(_xmlFeeder, ALREADY_PROCESSED_ATTRIBUTE_COUNT, prodCounter).Wait();
                     _genericAttributeService.SaveAttributeAsync<bool>(_xmlFeeder, ALREADY_PROCESSED_ATTRIBUTE_NAME, false).Wait();
                     _genericAttributeService.SaveAttributeAsync<DateTime>(_xmlFeeder, ALREADY_PROCESSED_ATTRIBUTE_DATE, DateTime.Now).Wait();
@@ -813,7 +813,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
             catch (Exception ex)
             {
                 MakeLog($"To Αρχείο XMLFeed δεν ολοκληρώθηκε με { prodCounter.ToString() } Προιόντα στο σύνολο ," +
-                    $" Start : {_xmlFeeder.IsStarting} , End {DateTime.Now}" + " --  "+ex.Message);
+                    $" Start : {_xmlFeeder.Started} , End {DateTime.Now}" + " --  "+ex.Message);
                 _genericAttributeService.SaveAttributeAsync<bool>(_xmlFeeder, ALREADY_PROCESSED_ATTRIBUTE_NAME, false).Wait();
                 throw;
             }

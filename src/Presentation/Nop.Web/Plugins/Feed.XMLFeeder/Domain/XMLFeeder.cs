@@ -7,7 +7,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
     {
         public bool IsRunning { get; set; }
         
-        public DateTime IsStarting { get; set; }
+        public DateTime Started { get; set; }
         
         public DateTime Ended { get; set; }
 
