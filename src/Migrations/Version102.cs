@@ -471,8 +471,6 @@ namespace Nop.Plugin.Feed.XMLFeeder.Migrations
                 #endregion
             }
 
-            var lang = _workContext.GetWorkingLanguageAsync().Result.LanguageCulture;
-
         }
     }
 }

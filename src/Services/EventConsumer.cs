@@ -41,7 +41,7 @@ public class EventConsumer(IPluginManager<IPlugin> pluginManager,
 
         return new AdminMenuItem
         {
-            Title = await _localizationService.GetLocalizedFriendlyNameAsync(plugin, (await _workContext.GetWorkingLanguageAsync()).Id),
+            Title = await _localizationService.GetLocalizedFriendlyNameAsync(plugin, languageId),
             Visible = true,
             SystemName = "Teldelor-FeedXMLFeeder-Menu",
             IconClass = "far fa-arrow-alt-circle-down",

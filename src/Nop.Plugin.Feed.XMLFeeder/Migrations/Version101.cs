@@ -172,8 +172,6 @@ namespace Nop.Plugin.Feed.XMLFeeder.Migrations
             }
 
 
-            string tempstr = _workContext.GetWorkingLanguageAsync().Result.LanguageCulture;
-
         }
 
         #endregion

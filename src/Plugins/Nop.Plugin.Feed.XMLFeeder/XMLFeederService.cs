@@ -266,16 +266,12 @@ namespace Nop.Plugin.Feed.XMLFeeder
             _xmlFeeder.Started = DateTime.Now;
             var defaultImageUrl = _pictureService.GetDefaultPictureUrlAsync(_XMLFeederSettings.ProductPictureSize);
      
-            int StockQty = 0;
-            var att = EngineContext.Current.Resolve<IProductAttributeParser>();
             var settings = new XmlWriterSettings { Encoding = Encoding.UTF8 };
            Customer _customer = _customerService.GetAllCustomersAsync().Result[0];
-            var AllowOnZeroQty = true;
            var SelectedSizeAttributeIds = XMLFeederHelper.Deserialize<List<int>>(_XMLFeederSettings.SelectedSizes.ToString());
            var SelectedColorAttributeIds = XMLFeederHelper.Deserialize<List<int>>(_XMLFeederSettings.SelectedColors.ToString());
            var SelectedCategoryIds = XMLFeederHelper.Deserialize<List<int>>(_XMLFeederSettings.SelectedCategories.ToString());
             var usedCurrency = await GetUsedCurrency();
-            var totalProductCount = 0;
             int prodCounter = 0;
 
             try
@@ -534,7 +530,6 @@ namespace Nop.Plugin.Feed.XMLFeeder
                                 }
                                 if (!_XMLFeederSettings.SkipCategories)
                                 {
-                                    string catId = "";
                                     var productCategories = _categoryService.GetProductCategoriesByProductIdAsync(product.Id).Result;
                                     if (productCategories.Count > 0)
                                     {
