@@ -234,15 +234,14 @@ namespace Nop.Plugin.Feed.XMLFeeder
         private async Task<string> GetPrice(Product product, decimal price, Currency currency)
         {
 
-            (decimal finalPriceBase, decimal priceBaseWithoutDiscounts) = await _taxService.GetProductPriceAsync(product, price);
-
-
             IList<TierPrice> tierprices = await _productService.GetTierPricesByProductAsync(product.Id);
             if (tierprices.Count > 0)
             {
                 if (tierprices[0].Price > decimal.Zero)
-                    (finalPriceBase, priceBaseWithoutDiscounts) = await _taxService.GetProductPriceAsync(product, tierprices[0].Price);
+                    price = tierprices[0].Price;
             }
+
+            (decimal finalPriceBase, decimal priceBaseWithoutDiscounts) = await _taxService.GetProductPriceAsync(product, price);
 
             decimal _price = Math.Round(await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(finalPriceBase, currency), 2);
             return _price.ToString().Replace(",", ".");
