@@ -230,7 +230,8 @@ public class FeedTests
         var catalog = host.Catalog;
         catalog.Categories.AddRange([new Category { Id = 1, Name = "Clothing" }, new Category { Id = 2, Name = "Shoes", ParentCategoryId = 1 }]);
         var shoe = AddProduct(catalog, 1, categoryIds: 2);
-        (shoe.Name, shoe.ShortDescription, shoe.FullDescription) = ("Shoe", "<p>Light <b>shoe</b></p>", "<p>Mesh<br/>Sole</p>");
+        // a vertical tab is not allowed in XML; escaped brackets are text, not tags
+        (shoe.Name, shoe.ShortDescription, shoe.FullDescription) = ("Shoe,\v black", "<p>Light <b>shoe</b></p>", "<p>Mesh &lt;2 mm&gt;<br/>Sole\v</p>");
         (shoe.ManufacturerPartNumber, shoe.Gtin, shoe.Sku, shoe.Weight) = ("MPN-1", "520001", "SKU-1", 0.655m);
         catalog.Manufacturers.Add(new Manufacturer { Id = 4, Name = "Acme" });
         catalog.ProductManufacturers.Add(new ProductManufacturer { ProductId = 1, ManufacturerId = 4 });
@@ -239,8 +240,8 @@ public class FeedTests
 
         var product = (await FeedAsync(host, s => (s.ExportFullDescription, s.ProductPictureSize) = (true, 500))).Single();
 
-        Assert.Equal("Light shoe", (string)product.Element("Description"));
-        Assert.Equal($"Mesh{Environment.NewLine}Sole", (string)product.Element("FullDescription"));
+        Assert.Equal(("Shoe, black", "Light shoe"), ((string)product.Element("name"), (string)product.Element("Description")));
+        Assert.Equal($"Mesh <2 mm>{Environment.NewLine}Sole", (string)product.Element("FullDescription"));
         Assert.Equal("http://localhost:5000/light-shoe", (string)product.Element("link"));
         Assert.Equal("http://localhost:5000/images/thumbs/0000001_500.jpeg", (string)product.Element("image"));
         Assert.Equal(["http://localhost:5000/images/thumbs/0000002_500.jpeg"], product.Elements("additional_imageurl").Select(e => (string)e));
@@ -256,14 +257,21 @@ public class FeedTests
         var catalog = host.Catalog;
         AddProduct(catalog, 1);
         AddColoursAndSizes(catalog);
-        AddPictures(catalog, 1, (1, "Shoe red"), (2, "Shoe blue"), (3, null), (4, "Shoe RED side"));
-        catalog.ProductAttributeCombinations.Add(new ProductAttributeCombination { ProductId = 1, StockQuantity = 1, AttributesXml = AttributesXml((1, 1)) });
+        // Blue's own picture 2 has no alt name that matches it
+        AddPictures(catalog, 1, (1, "Shoe red"), (2, "Shoe"), (3, null), (4, "Shoe RED side"));
+        catalog.ProductAttributeCombinations.AddRange([
+            new ProductAttributeCombination { ProductId = 1, StockQuantity = 1, AttributesXml = AttributesXml((1, 1)) },
+            new ProductAttributeCombination { ProductId = 1, StockQuantity = 1, AttributesXml = AttributesXml((1, 2)) }]);
         var colour = XMLFeederHelper.Serialize(new List<int> { 1 });
 
-        var product = (await FeedAsync(host, s => (s.SelectedColors, s.GetPicturesByAltitudeName) = (colour, true))).Single();
+        var products = await FeedAsync(host, s => (s.SelectedColors, s.GetPicturesByAltitudeName) = (colour, true));
 
-        Assert.EndsWith("/0000001_350.jpeg", (string)product.Element("image"));
-        Assert.Equal(["/0000004_350.jpeg"], product.Elements("additional_imageurl").Select(e => ((string)e)[^17..]));
+        var red = Product(products, "1-1");
+        Assert.EndsWith("/0000001_350.jpeg", (string)red.Element("image"));
+        Assert.Equal(["/0000004_350.jpeg"], red.Elements("additional_imageurl").Select(e => ((string)e)[^17..]));
+        var blue = Product(products, "1-2");
+        Assert.EndsWith("/0000002_350.jpeg", (string)Assert.Single(blue.Elements("image")));
+        Assert.Empty(blue.Elements("additional_imageurl"));
     }
 
     [Fact]
@@ -288,7 +296,7 @@ public class FeedTests
     public async Task Static_file_stays_as_it_was_when_a_run_is_skipped_or_fails_and_the_failure_reaches_the_caller()
     {
         using var host = await HostWithEmptyCatalogAsync();
-        AddProduct(host.Catalog, 1).FullDescription = "Mesh\vSole"; // a character XML cannot hold
+        var product = AddProduct(host.Catalog, 1);
         await FeedAsync(host);
         var descriptor = await host.Get<IPluginService>().GetPluginDescriptorBySystemNameAsync<IPlugin>("PromotionFeed.XMLFeeder");
         var plugin = (XMLFeederService)descriptor.Instance<IPlugin>();
@@ -303,10 +311,7 @@ public class FeedTests
         Assert.Equal("previous feed", await File.ReadAllTextAsync(file));
 
         await attributes.SaveAttributeAsync(feeder, "XmlFeeder_Is_Runnging", false);
-        var settings = host.Settings;
-        settings.ExportFullDescription = true;
-        await host.Get<ISettingService>().SaveSettingAsync(settings);
-        plugin = (XMLFeederService)descriptor.Instance<IPlugin>();
+        product.Sku = "SKU\v1"; // a character XML cannot hold
         await Assert.ThrowsAsync<ArgumentException>(() => plugin.GenerateStaticFile(store));
         // no customer to price shipping for: the run fails before writing
         host.Catalog.Customers.Clear();

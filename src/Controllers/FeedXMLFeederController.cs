@@ -350,7 +350,7 @@ namespace Nop.Plugin.Feed.XMLFeeder.Controllers
 
 
 
-                _logger.ErrorAsync(exc.Message, exc);
+                _logger.ErrorAsync(exc.Message, exc).Wait();
             }
 
 

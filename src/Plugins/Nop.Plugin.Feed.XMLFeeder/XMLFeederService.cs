@@ -135,11 +135,11 @@ namespace Nop.Plugin.Feed.XMLFeeder
             var excessSpaces = new Regex(@"(>|$)(\W|\n|\r)+<", RegexOptions.Multiline);
 
             string text = html;
-            text = System.Net.WebUtility.HtmlDecode(text);
 
             text = excessSpaces.Replace(text, "><");
             text = newLineRegex.Replace(text, Environment.NewLine);
             text = stripFormattingRegex.Replace(text, string.Empty);
+            text = System.Net.WebUtility.HtmlDecode(text);
 
             return text;
         }
@@ -194,7 +194,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                     return s;
                 }
                 s = s.Replace("\0;", "-");
-                return System.Xml.XmlConvert.EncodeName(s);
+                return new string(s.Where(XmlConvert.IsXmlChar).ToArray());
             }
             catch (Exception ) { return ""; }
         }
@@ -501,7 +501,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                                 string fullDescription = "";
                                 if (_XMLFeederSettings.ExportFullDescription)
                                 {
-                                    fullDescription = HtmlToPlainText(product.FullDescription);
+                                    fullDescription = RemoveSpecChars(HtmlToPlainText(product.FullDescription));
                                 }
                                 //Παραγωγή τιμών
                                 string gtin = product.Gtin;
@@ -649,7 +649,7 @@ namespace Nop.Plugin.Feed.XMLFeeder
                                                        
                                                 }
                                             }
-                                            else
+                                            else if (item.PictureId == 0)
                                             {
                                                 imageUrl = "";
                                                 writer.WriteStartElement("image");
